@@ -1,0 +1,576 @@
+using System;
+using System.Runtime.InteropServices;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using Midas;
+using System.Data.SqlClient;
+using KactusDiscovery;
+
+namespace KFdRhcurBD
+{
+    /// <summary>
+    /// COM-visible proxy that forwards IAppServer and IAppServerProxy calls to a WCF service.
+    /// Server faults surface as COMException. Some operations, after a CommunicationException or
+    /// TimeoutException, rebuild the channel, log in again and retry once.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("3D922B94-94D9-40A4-87C8-768C2CCFBC88")]
+    [ProgId("KFdRhcurBD.KFdRhcur")]
+    [ClassInterface(ClassInterfaceType.AutoDual)]
+    public class KFdRhcur : IAppServerProxy, IAppServer, IDisposable
+    {
+        String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        /// <summary>
+        /// Session channel (the contract requires a session). It stays null until Set_Appserver
+        /// runs, so every other call depends on Set_Appserver having run first.
+        /// </summary>
+        KFdRhcurBD.ServiceReference.IKFdRhcurWCF com;
+        /// <summary>
+        /// g_data_in keeps the last login input so InicializaServer can replay the same login after
+        /// a reconnect.
+        /// </summary>
+        object g_data_in, g_data_out;
+        string g_Txterror;
+        /// <summary>
+        /// Endpoint arguments kept from Set_Appserver so a reconnect can rebuild the channel with
+        /// the same values.
+        /// </summary>
+        string g_valueA;
+        string g_valueB;
+
+        public KFdRhcur()
+        {
+
+        }
+
+        /// <summary>
+        /// Reconnect step: a new channel first, then a login with the saved data, because the new
+        /// session starts unauthenticated. A return of 1 from login is raised as a COMException
+        /// with the server's text, and the retry that follows never runs.
+        /// </summary>
+        private void InicializaServer()
+        {
+            Set_Appserver(g_valueA, g_valueB);
+
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            {
+                throw new COMException(g_Txterror);
+            }   
+        }
+        #region IAppServerProxy Members
+
+        /// <summary>
+        /// Saves both values for later reconnects and replaces the current channel with a new one.
+        /// The old channel is not closed here.
+        /// </summary>
+        public void Set_Appserver(string valueA, string valueB)
+        {
+            g_valueA = valueA;
+            g_valueB = valueB;
+
+            // Creating the channel does not contact the server, so a bad endpoint only shows up on
+            // the first call.
+            com = new ServiceWrapper<ServiceReference.IKFdRhcurWCF>(valueA, valueB).Channel; 
+        }
+
+        public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            try
+            {
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData );
+                // A null result becomes DBNull.Value for the COM caller.
+                return result ?? DBNull.Value;
+            }
+            catch (FaultException e)
+            {
+                // Faults carry a server-side error, so they are passed on without a reconnect.
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException)
+            {
+                // FaultException derives from CommunicationException, so the catch above must stay
+                // first or faults would trigger a reconnect. The retry is outside the try, so a
+                // second failure reaches the caller as a raw exception, not a COMException.
+                InicializaServer();
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData );
+                return result ?? DBNull.Value;
+            }
+            catch (TimeoutException)
+            {
+                InicializaServer();
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData );
+                return result ?? DBNull.Value;
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + e.Message);
+            }
+        }
+
+
+        public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
+        {
+            // A null CommandText is replaced with an empty string before the call.
+            if (CommandText == null)
+            {
+                CommandText = "";
+            }
+            // DBNull becomes "" and is then wrapped below as a one-element array, so the service
+            // always receives an object[].
+            if (Params is DBNull)
+            {
+                Params = "";
+            }
+
+            object[] pArrParams;
+            // A non-array value, such as a single parameter, is wrapped as element 0.
+            if (Params is object[] && !(Params is DBNull))
+            {
+                pArrParams = (object[])Params;
+            }
+            else
+            {
+                pArrParams = new object[1];
+                pArrParams[0] = Params;
+            }
+            try
+            {
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData );
+                // Params is reset to "" instead of being given the values the service returns
+                // through pArrParams.
+                Params = "";
+                return result;
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData );
+                Params = "";
+                return result;
+            }
+            catch (TimeoutException)
+            {
+                InicializaServer();
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData );
+                Params = "";
+                return result;
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + e.Message);
+            }
+        }
+
+        public object AS_DataRequest(string ProviderName, object Data)
+        {
+            object[] pArrParams;
+            if (!(Data is DBNull))
+            {
+                // Anything that is neither DBNull nor object[] throws InvalidCastException here,
+                // outside the try, so the COM caller sees it without the COMException wrapping.
+                pArrParams = (object[])Data;
+            }
+            else
+            {
+                pArrParams = new object[1];
+                pArrParams[0] = "";
+            }
+            try
+            {
+                return com.AS_DataRequest(ProviderName, pArrParams);
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException)
+            {
+                // Reconnect and retry on a communication failure only. A timeout is reported to
+                // the caller with the inactivity message.
+                InicializaServer();
+                return com.AS_DataRequest(ProviderName, pArrParams);
+            }
+            catch (TimeoutException e)
+            {
+                // The inactivity message follows the exception type name with no separator.
+                throw new COMException(e.GetType().FullName + Message);
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + e.Message);
+            }
+        }
+        public object AS_GetProviderNames()
+        {
+            try
+            {
+                return com.AS_GetProviderNames();
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_GetProviderNames();
+            }
+            catch (TimeoutException e)
+            {
+                throw new COMException(e.GetType().FullName + Message);
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + e.Message);
+            }
+        }
+
+        public object AS_GetParams(string ProviderName, ref object OwnerData)
+        {
+            try
+            {   
+                return com.AS_GetParams(ProviderName, ref OwnerData );
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_GetParams(ProviderName, ref OwnerData );
+            }
+            catch (TimeoutException e)
+            {
+                throw new COMException(e.GetType().FullName + Message);
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + e.Message);
+            }
+        }
+
+
+        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
+        {
+            try
+            {
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData );
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData );
+            }
+            catch (TimeoutException e)
+            {
+                throw new COMException(e.GetType().FullName + Message);
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + e.Message);
+            }
+        }
+
+
+        public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
+        {
+            try
+            {
+                // No reconnect here: a communication failure is reported as an error, so the
+                // command is not run twice.
+                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData );
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (TimeoutException e)
+            {
+                throw new COMException(e.GetType().FullName + Message);
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + e.Message);
+            }
+
+        }
+        public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
+        {
+            try
+            {
+                // Saved before the cast so InicializaServer can replay this login.
+                g_data_in = p_data_in;
+
+                object[] arrParams = (object[])p_data_in;
+                object[] arrtemp;
+                int intRetorno = com.ProgramLogin(arrParams, out arrtemp, out p_txtError);
+                p_data_out = arrtemp;
+                return intRetorno;
+
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException e)
+            {
+                // Communication and timeout failures return 0 with the error text instead of
+                // throwing. InicializaServer only raises on a return of 1, so a login that failed
+                // to reach the server during a reconnect goes on to the retry.
+                p_data_out = 0;
+                p_txtError = e.Message;
+                return 0;
+            }
+            catch (TimeoutException e)
+            {
+                p_data_out = 0;
+                p_txtError = e.Message;
+                return 0;
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.Message);
+            }
+        }
+        public int Generic(object pDataIN, out object pDataOUT)
+        {
+            object[] pArrParams;
+            // DBNull is sent as a one-element array holding "". Any other non-array input throws
+            // InvalidCastException outside the try.
+            if (pDataIN is DBNull)
+            {
+                pArrParams = new object[1];
+                pArrParams[0] = "";
+            }
+            else
+            {
+                pArrParams = (object[])pDataIN;
+            }
+            try
+            {
+                object[] objTemp;
+                int intRetorno = com.Generic(pArrParams, out objTemp);
+                pDataOUT = objTemp;
+                return intRetorno;
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException e)
+            {
+                // No reconnect for Generic: communication failures and timeouts both report the
+                // inactivity message.
+                throw new COMException(e.GetType().FullName + Message);
+            }
+            catch (TimeoutException e)
+            {
+                throw new COMException(e.GetType().FullName + Message);
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + e.Message);
+            }
+        }
+
+        public DateTime BuscarFechaServidor()
+        {
+            try
+            {
+                DateTime objTemp = com.BuscarFechaServidor();
+                return objTemp;
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException e)
+            {
+                // These members separate the type name and the message with two spaces.
+                throw new COMException(e.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + Message);
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
+            }
+        }
+
+        public void ActualizarSalidas(string pStCodProg)
+        {
+            try
+            {
+                com.ActualizarSalidas(pStCodProg);
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + Message);
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
+            }
+        }
+
+        public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
+        {
+            try
+            {
+                object[] arrParams = (object[])pArrPrograma;
+                object[] objTemp;
+                com.BuscarPathProgramaArreglo(arrParams, pStParams, pStTipUsua, pStCodUsua, out objTemp);
+                pDataOUT = objTemp;
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + Message);
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
+            }
+        }
+
+        public int GenerarRMT(object pDataIN)
+        {
+            try
+            {
+                object[] arrParams = (object[])pDataIN;
+                int intRetorno = com.GenerarRMT(arrParams);
+                return intRetorno;
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + Message);
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
+            }
+        }
+
+        public void AsignaEmpresa(object pDataIN)
+        {
+            try
+            {
+                object[] arrParams = (object[])pDataIN;
+                com.AsignaEmpresa(arrParams);
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + Message);
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
+            }
+        }
+        public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
+        {
+            try
+            {
+                object[] pArrParams = (object[])pDataIN;
+                object[] objTemp;
+                int intRetorno = com.EjecutarSQL(pArrParams, out objTemp, out pStError);
+                pDataOUT = objTemp;
+                return intRetorno;
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException)
+            {
+                // Reconnect and retry once. If the statement already ran before the connection
+                // dropped, it can run a second time.
+                InicializaServer();
+                object[] pArrParams = (object[])pDataIN;
+                object[] objTemp;
+                int intRetorno = com.EjecutarSQL(pArrParams, out objTemp, out pStError);
+                pDataOUT = objTemp;
+                return intRetorno;
+            }
+            catch (TimeoutException)
+            {
+                InicializaServer();
+                object[] pArrParams = (object[])pDataIN;
+                object[] objTemp;
+                int intRetorno = com.EjecutarSQL(pArrParams, out objTemp, out pStError);
+                pDataOUT = objTemp;
+                return intRetorno;
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
+            }
+        }
+        #endregion
+        private void OnChannelFaulted(Object sender, EventArgs e)
+        {
+
+        }
+        /// <summary>
+        /// A faulted channel is aborted because Close on a faulted channel throws. Any other state
+        /// is closed normally.
+        /// </summary>
+        public void Dispose()
+        {
+            if (com != null)
+            {
+                if ((com as IClientChannel).State == CommunicationState.Faulted)
+                    (com as IClientChannel).Abort();
+                else
+                    (com as IClientChannel).Close();
+            }
+        }
+
+    }
+}
