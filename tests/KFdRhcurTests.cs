@@ -56,6 +56,13 @@ namespace KFdRhcurBD.Tests
             return proxy.AS_GetRecords(provider, count, out recsOut, 0, commandText, ref parametros, ref ownerData);
         }
 
+        object LeerTodo()
+        {
+            object parametros = DBNull.Value;
+            int recsOut;
+            return Leer(0, "", ref parametros, out recsOut);
+        }
+
         /// <summary>Drops every session: the host closes and a new one opens on the same port.</summary>
         void Reiniciar(string clave)
         {
@@ -88,9 +95,7 @@ namespace KFdRhcurBD.Tests
             object ownerData = null;
             Assert.Equal(DBNull.Value, proxy.AS_ApplyUpdates(provider, "1001 Ana", 0, out errores, ref ownerData));
             Assert.Equal(0, errores);
-            object parametros = DBNull.Value;
-            int recsOut;
-            Assert.Equal("1001 Ana", Leer(0, "", ref parametros, out recsOut));
+            Assert.Equal("1001 Ana", LeerTodo());
         }
 
         [Fact]
@@ -194,9 +199,7 @@ namespace KFdRhcurBD.Tests
             Login();
             Guardar("r1");
             Reiniciar("secreto");
-            object parametros = DBNull.Value;
-            int recsOut;
-            Assert.Equal("r1", Leer(0, "", ref parametros, out recsOut));
+            Assert.Equal("r1", LeerTodo());
         }
 
         [Fact]
