@@ -46,7 +46,7 @@ namespace KFdRhcurBD
         /// <summary>
         /// Reconnect step: a new channel first, then a login with the saved data, because the new
         /// session starts unauthenticated. A return of 1 from login is raised as a COMException
-        /// with the server's text, and the retry that follows never runs.
+        /// with its error text, and the retry that follows never runs.
         /// </summary>
         private void InicializaServer()
         {
@@ -61,12 +61,14 @@ namespace KFdRhcurBD
 
         /// <summary>
         /// Saves both values for later reconnects and replaces the current channel with a new one.
-        /// The old channel is not closed here.
+        /// The old channel is aborted, since after a failure it is often faulted or its session gone.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                (com as IClientChannel).Abort();
 
             // Creating the channel does not contact the server, so a bad endpoint only shows up on
             // the first call.
@@ -86,20 +88,18 @@ namespace KFdRhcurBD
                 // Faults carry a server-side error, so they are passed on without a reconnect.
                 throw new COMException(e.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException e)
             {
                 // FaultException derives from CommunicationException, so the catch above must stay
-                // first or faults would trigger a reconnect. The retry is outside the try, so a
-                // second failure reaches the caller as a raw exception, not a COMException.
+                // first or faults would trigger a reconnect. The delta is not sent again, since the
+                // server may have applied it before the connection dropped.
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData );
-                return result ?? DBNull.Value;
+                throw new COMException(e.Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData );
-                return result ?? DBNull.Value;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -327,18 +327,17 @@ namespace KFdRhcurBD
             }
             catch (CommunicationException e)
             {
-                // Communication and timeout failures return 0 with the error text instead of
-                // throwing. InicializaServer only raises on a return of 1, so a login that failed
-                // to reach the server during a reconnect goes on to the retry.
+                // Communication and timeout failures return 1 with the error text instead of
+                // throwing, so InicializaServer raises them and no retry follows.
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
@@ -527,25 +526,17 @@ namespace KFdRhcurBD
             {
                 throw new COMException(e.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException e)
             {
-                // Reconnect and retry once. If the statement already ran before the connection
-                // dropped, it can run a second time.
+                // Reconnect, but do not send the statement again: it may have run before the
+                // connection dropped.
                 InicializaServer();
-                object[] pArrParams = (object[])pDataIN;
-                object[] objTemp;
-                int intRetorno = com.EjecutarSQL(pArrParams, out objTemp, out pStError);
-                pDataOUT = objTemp;
-                return intRetorno;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                object[] pArrParams = (object[])pDataIN;
-                object[] objTemp;
-                int intRetorno = com.EjecutarSQL(pArrParams, out objTemp, out pStError);
-                pDataOUT = objTemp;
-                return intRetorno;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

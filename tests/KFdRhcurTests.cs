@@ -96,6 +96,11 @@ namespace KFdRhcurBD.Tests
             Assert.Equal(DBNull.Value, proxy.AS_ApplyUpdates(provider, "1001 Ana", 0, out errores, ref ownerData));
             Assert.Equal(0, errores);
             Assert.Equal("1001 Ana", LeerTodo());
+            // After a dropped session the delta is not sent again; the channel is rebuilt.
+            Reiniciar("secreto");
+            var e = Assert.Throws<COMException>(() => Guardar("1002 Luis"));
+            Assert.Equal("System.TimeoutException" + Inactividad, e.Message);
+            Assert.Equal("1001 Ana", LeerTodo());
         }
 
         [Fact]
@@ -180,6 +185,11 @@ namespace KFdRhcurBD.Tests
             Assert.Equal(new object[] { "E01", "SELECT 1" }, datos);
             Assert.Equal(1, proxy.EjecutarSQL(new object[] { "" }, out datos, out error));
             Assert.Equal("Sentencia vacia", error);
+            // After a dropped session the statement is not sent again; the channel is rebuilt.
+            Reiniciar("secreto");
+            var e = Assert.Throws<COMException>(() => proxy.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
+            Assert.Equal("System.TimeoutException  " + Inactividad, e.Message);
+            Assert.Equal(0, proxy.EjecutarSQL(new object[] { "SELECT 2" }, out datos, out error));
         }
 
         [Fact]
