@@ -11,7 +11,7 @@ namespace KFdRhcurBD
     [Guid("826F5214-C157-4375-8608-75375283B20F")]
     public interface IAppServerProxy
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

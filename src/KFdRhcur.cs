@@ -35,8 +35,8 @@ namespace KFdRhcurBD
         /// Endpoint arguments kept from Set_Appserver so a reconnect can rebuild the channel with
         /// the same values.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         public KFdRhcur()
         {
@@ -50,7 +50,7 @@ namespace KFdRhcurBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -63,16 +63,16 @@ namespace KFdRhcurBD
         /// Saves both values for later reconnects and replaces the current channel with a new one.
         /// The old channel is aborted, since after a failure it is often faulted or its session gone.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
                 (com as IClientChannel).Abort();
 
             // Creating the channel does not contact the server, so a bad endpoint only shows up on
             // the first call.
-            com = new ServiceWrapper<ServiceReference.IKFdRhcurWCF>(valueA, valueB).Channel; 
+            com = new ServiceWrapper<ServiceReference.IKFdRhcurWCF>(host, port).Channel; 
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
