@@ -79,9 +79,8 @@ namespace KFdRhcurBD
         {
             try
             {
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData );
                 // A null result becomes DBNull.Value for the COM caller.
-                return result ?? DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData ) ?? DBNull.Value;
             }
             catch (FaultException e)
             {
@@ -124,7 +123,7 @@ namespace KFdRhcurBD
 
             object[] pArrParams;
             // A non-array value, such as a single parameter, is wrapped as element 0.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 pArrParams = (object[])Params;
             }
@@ -314,9 +313,8 @@ namespace KFdRhcurBD
                 // Saved before the cast so InicializaServer can replay this login.
                 g_data_in = p_data_in;
 
-                object[] arrParams = (object[])p_data_in;
                 object[] arrtemp;
-                int intRetorno = com.ProgramLogin(arrParams, out arrtemp, out p_txtError);
+                int intRetorno = com.ProgramLogin((object[])p_data_in, out arrtemp, out p_txtError);
                 p_data_out = arrtemp;
                 return intRetorno;
 
@@ -389,8 +387,7 @@ namespace KFdRhcurBD
         {
             try
             {
-                DateTime objTemp = com.BuscarFechaServidor();
-                return objTemp;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -439,9 +436,8 @@ namespace KFdRhcurBD
         {
             try
             {
-                object[] arrParams = (object[])pArrPrograma;
                 object[] objTemp;
-                com.BuscarPathProgramaArreglo(arrParams, pStParams, pStTipUsua, pStCodUsua, out objTemp);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out objTemp);
                 pDataOUT = objTemp;
             }
             catch (FaultException e)
@@ -466,9 +462,7 @@ namespace KFdRhcurBD
         {
             try
             {
-                object[] arrParams = (object[])pDataIN;
-                int intRetorno = com.GenerarRMT(arrParams);
-                return intRetorno;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -492,8 +486,7 @@ namespace KFdRhcurBD
         {
             try
             {
-                object[] arrParams = (object[])pDataIN;
-                com.AsignaEmpresa(arrParams);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -516,9 +509,8 @@ namespace KFdRhcurBD
         {
             try
             {
-                object[] pArrParams = (object[])pDataIN;
                 object[] objTemp;
-                int intRetorno = com.EjecutarSQL(pArrParams, out objTemp, out pStError);
+                int intRetorno = com.EjecutarSQL((object[])pDataIN, out objTemp, out pStError);
                 pDataOUT = objTemp;
                 return intRetorno;
             }
